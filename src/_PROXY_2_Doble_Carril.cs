@@ -40,7 +40,6 @@ namespace Subassembly
 			else
 			{
 				// Do nothing.
-				return;
 			}
 			
 			if (shouldCompile)
@@ -83,9 +82,9 @@ namespace Subassembly
 				// Subassembly definition type is defined in the proxy assembly.
 				_subassemblyProxy = System.Activator.CreateInstance(type);
 			}
-			catch (System.Exception)
+			catch (System.Exception e)
 			{
-				// Swallow the exceptions.
+				throw new System.ApplicationException("Failed to load the proxy library " + dllFile + "!", e);
 			}
 		}
 		
@@ -99,7 +98,7 @@ namespace Subassembly
 				System.CodeDom.Compiler.CompilerResults rs = csc.CompileAssemblyFromSource(parameters, sourceCodes);
 				if (rs.Errors.HasErrors)
 				{
-					throw new System.ApplicationException("Failed to compile assembly from source!" + rs.Errors.ToString());
+					throw new System.ApplicationException("Failed to compile assembly from source!" + System.Environment.NewLine + string.Join(System.Environment.NewLine, System.Linq.Enumerable.Cast<System.CodeDom.Compiler.CompilerError>(rs.Errors)));
 				}
 			}			
 		}
