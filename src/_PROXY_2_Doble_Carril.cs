@@ -49,11 +49,7 @@ namespace Subassembly
 				sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "f7f8ec4768c040d592941715b09a86a9");
 				sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.5.131.0");
 				
-				var formsAssembly = @"System.Windows.Forms.dll";
-				var csharpAssembly = @"Microsoft.CSharp.dll";
-				var systemAssembly = @"System.dll";
-					
-				string[] assembliesReferenced = { formsAssembly, csharpAssembly, systemAssembly };
+				string[] assembliesReferenced = { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
 				
 				if (System.IO.File.Exists(dllFile))
 				{
